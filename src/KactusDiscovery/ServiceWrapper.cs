@@ -9,21 +9,16 @@ namespace KactusDiscovery
     // Proxy to the application server: valueA is its host, valueB its TCP port.
     public class ServiceWrapper<T>
     {
-        private T channel;
-
         public ServiceWrapper(string valueA, string valueB)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
             ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
             KnownTypesOperationBehavior.Apply(factory.Endpoint);
-            channel = factory.CreateChannel();
+            Channel = factory.CreateChannel();
         }
 
-        public T Channel
-        {
-            get { return channel; }
-        }
+        public T Channel { get; private set; }
     }
 
     // Lets every operation carry object[] inside its object parts: Mono's WCF drops the
