@@ -314,13 +314,13 @@ namespace KNmDpasfBD
             {                
                 p_data_out = 0;
                 p_txtError = err.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException err)
             {
                 p_data_out = 0;
                 p_txtError = err.Message;
-                return 0;
+                return 1;
             }
             catch (Exception err)
             {

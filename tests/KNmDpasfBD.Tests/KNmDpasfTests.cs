@@ -48,6 +48,8 @@ namespace KNmDpasfBD.Tests
             Assert.Equal(0, gateway.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
             Assert.Equal(new object[] { "ana" }, datos);
             Assert.True((DateTime.Now - gateway.BuscarFechaServidor()).Duration() < TimeSpan.FromMinutes(1));
+            ReabrirServidor();
+            Assert.Equal(1, gateway.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
         }
 
         [Fact]
