@@ -77,15 +77,10 @@ namespace KNmDpasfBD
                 else
                     return valueRC;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException err)
             {
                 InicializaServer();
-                object valueRTO;
-                valueRTO = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (valueRTO == null)
-                    return System.DBNull.Value;
-                else
-                    return valueRTO;
+                throw new System.Runtime.InteropServices.COMException(err.GetType().FullName + Message);
             }
             catch (Exception err)
             {
@@ -520,15 +515,10 @@ namespace KNmDpasfBD
                 pDataOUT = dataOUT;
                 return valueR;                
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException err)
             {
                 InicializaServer();
-                object[] valueDataIN = (object[])pDataIN;
-                object[] dataOUT;
-                int valueR;
-                valueR = com.EjecutarSQL(valueDataIN, out dataOUT, out pStError);
-                pDataOUT = dataOUT;
-                return valueR;                
+                throw new System.Runtime.InteropServices.COMException(err.GetType().FullName +"  "+ Message );
             }
             catch (Exception err)
             {

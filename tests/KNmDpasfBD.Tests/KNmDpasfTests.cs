@@ -105,6 +105,10 @@ namespace KNmDpasfBD.Tests
             ReabrirServidor();
             Assert.Equal(new object[] { "fila" }, gateway.AS_GetRecords("dspReingreso", -1, out leidos, 0, "", ref parametros, ref ownerData));
             ReabrirServidor();
+            Assert.Throws<COMException>(() => gateway.AS_ApplyUpdates("dspReingreso", "otra", -1, out errores, ref ownerData));
+            Assert.Equal(new object[] { "fila" }, gateway.AS_GetRecords("dspReingreso", -1, out leidos, 0, "", ref parametros, ref ownerData));
+            ReabrirServidor();
+            Assert.Throws<COMException>(() => gateway.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
             Assert.Equal(0, gateway.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
         }
 
