@@ -6,13 +6,13 @@ using System.Xml;
 
 namespace KactusDiscovery
 {
-    // Proxy to the application server: valueA is its host, valueB its TCP port.
+    // Proxy to the application server at net.tcp://servidor:puerto/, then the contract name without its "I".
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+            EndpointAddress address = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name.Substring(1));
             ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
             KnownTypesOperationBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
