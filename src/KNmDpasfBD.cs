@@ -102,7 +102,7 @@ namespace KNmDpasfBD
             }
             
             object[] objModel;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 objModel = (object[])Params;
             }
@@ -442,9 +442,7 @@ namespace KNmDpasfBD
             try
             {
                 object[] valueDataIN = ( object[])pDataIN;
-                int  valueR;
-                valueR = com.GenerarRMT( valueDataIN);
-                return valueR;
+                return com.GenerarRMT( valueDataIN);
 
             }
             catch (System.ServiceModel.FaultException err)
